@@ -82,6 +82,11 @@ public class DialogueManager : MonoBehaviour
 		this.isActionAllowed = true;
 		this.isGameStarted = true;
 		this.processLine(true);
+		this.setButtonsText();
+	}
+
+	public void setButtonsText()
+	{
 		if (Settings.instance().currentLanguage == Settings.lang.ru)
 		{
 			this.backButton.text = "НАЗАД";

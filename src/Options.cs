@@ -301,11 +301,13 @@ public class OptionsManager : MonoBehaviour
     // создатели
     public void creditsButtonClick()
     {
+        CreditsCanvas.instance.showCredits();
     }
 
     // выйти из игры
     public void exitButtonClick()
     {
+        exitGame();
     }
 
     private void exitGame()
