@@ -106,9 +106,11 @@ namespace UnityEngine
             while (Time.time < until - frameTime / 2 && !hasQuit) Frame();
         }
 
+        /// <summary>Awake behaviours on active objects, the newest object first (as Unity tends to
+        /// run them when no execution order is set).</summary>
         static IEnumerable<MonoBehaviour> activeBehaviours()
         {
-            return objects.Where(o => o.activeInHierarchy && !o.destroyed).SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.awoken && !b.destroyed).ToList();
+            return objects.Where(o => o.activeInHierarchy && !o.destroyed).Reverse().SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.awoken && !b.destroyed).ToList();
         }
 
         static void send(string message, Func<MonoBehaviour, bool> filter, Action<MonoBehaviour> before)
