@@ -5,13 +5,15 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The start: loads the boot scene, then reads one command a line from standard input, runs it and
-/// a frame, and prints the screen. The first argument, if any, names the platform (e.g. Android).
+/// a frame, and prints the screen. The first argument, if any, names the platform (e.g. Android); a
+/// second one, a folder to load the resources from.
 /// </summary>
 public static class Program
 {
     public static void Main(string[] args)
     {
         if (args.Length > 0) Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), args[0], true);
+        if (args.Length > 1) Resources.root = args[1];
         Scenes.Register();
         Engine.LoadScene("Boot");
         Engine.Frame();
