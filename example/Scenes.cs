@@ -44,9 +44,7 @@ public static class Scenes
 
     static TextMeshProUGUI label(string name, GameObject parent, string text = "")
     {
-        TextMeshProUGUI label = make(name, parent).AddComponent<TextMeshProUGUI>();
-        label.text = text;
-        return label;
+        return labelOn(make(name, parent), text);
     }
 
     static TextMeshProUGUI button(string name, GameObject parent, UnityAction onClick, string text = "")

@@ -37,7 +37,6 @@ namespace UnityEngine
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     public struct Color
@@ -223,16 +222,15 @@ namespace UnityEngine
         public abstract bool OverlapPoint(Vector2 point);
     }
 
-    /// <summary>A box around the object's position, moved by offset.</summary>
+    /// <summary>A box of the given size around the object's position.</summary>
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 offset;
         public Vector2 size;
 
         public override bool OverlapPoint(Vector2 point)
         {
             Vector3 centre = transform.position;
-            return Math.Abs(point.x - centre.x - offset.x) <= size.x / 2 && Math.Abs(point.y - centre.y - offset.y) <= size.y / 2;
+            return Math.Abs(point.x - centre.x) <= size.x / 2 && Math.Abs(point.y - centre.y) <= size.y / 2;
         }
     }
 
