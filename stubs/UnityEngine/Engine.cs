@@ -274,7 +274,7 @@ namespace UnityEngine
         }
 
         /// <summary>The screen as text: active objects not under a CanvasGroup at alpha 0, with their
-        /// text, the name of their image's sprite, a slider's value, or the music that plays.</summary>
+        /// text (and its font), the name of their image's sprite, a slider's value, or the music that plays.</summary>
         public static string ScreenText()
         {
             StringBuilder text = new StringBuilder();
@@ -291,7 +291,7 @@ namespace UnityEngine
             TMPro.TextMeshProUGUI label = go.GetComponent<TMPro.TextMeshProUGUI>();
             Image image = go.GetComponent<Image>();
             AudioSource source = go.GetComponent<AudioSource>();
-            if (label != null && label.color.a > 0f && !string.IsNullOrEmpty(label.text)) text.AppendLine(path + go.name + ": " + label.text);
+            if (label != null && label.color.a > 0f && !string.IsNullOrEmpty(label.text)) text.AppendLine(path + go.name + ": " + label.text + (label.font == null ? "" : " (" + label.font.name + ")"));
             else if (image != null && image.color.a > 0f) text.AppendLine(path + go.name + " [" + (image.sprite == null ? "" : image.sprite.name) + "]");
             else if (source != null && source.isPlaying && source.clip != null) text.AppendLine(path + go.name + " plays " + source.clip.name);
             else if (go.GetComponent<Slider>() != null) text.AppendLine(path + go.name + " = " + go.GetComponent<Slider>().value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
