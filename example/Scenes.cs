@@ -68,6 +68,16 @@ public static class Scenes
         return canvas;
     }
 
+    /// <summary>A root canvas that fits itself to the screen's shape.</summary>
+    static GameObject fittedCanvas(string name, int sortingOrder)
+    {
+        GameObject root = make(name);
+        canvas(root, sortingOrder);
+        root.AddComponent<AspectRatioFitter>();
+        root.AddComponent<CanvasScaler>();
+        return root;
+    }
+
     static void set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
@@ -117,10 +127,7 @@ public static class Scenes
 
     static void buildOptions()
     {
-        GameObject root = make("OptionsCanvas");
-        canvas(root, 20);
-        root.AddComponent<AspectRatioFitter>();
-        root.AddComponent<CanvasScaler>();
+        GameObject root = fittedCanvas("OptionsCanvas", 20);
         OptionsManager options = root.AddComponent<OptionsManager>();
         panel("OptionsBackground", root, black(0.9f));
         options.screenText = label("ScreenText", root);
@@ -147,10 +154,7 @@ public static class Scenes
 
     static void buildDialogue()
     {
-        GameObject root = make("DialogueCanvas");
-        canvas(root, 0);
-        root.AddComponent<AspectRatioFitter>();
-        root.AddComponent<CanvasScaler>();
+        GameObject root = fittedCanvas("DialogueCanvas", 0);
         DialogueManager dialogue = root.AddComponent<DialogueManager>();
         dialogue.dialogueCanvas = root;
         dialogue.bgHolder = make("Background", root).transform;
@@ -262,10 +266,7 @@ public static class Scenes
 
     static void buildGallery()
     {
-        GameObject root = make("GalleryCanvas");
-        canvas(root, 20);
-        root.AddComponent<AspectRatioFitter>();
-        root.AddComponent<CanvasScaler>();
+        GameObject root = fittedCanvas("GalleryCanvas", 20);
         GalleryCanvas gallery = root.AddComponent<GalleryCanvas>();
         gallery.panel = panel("GalleryPanel", root, black(0.9f)).gameObject;
         gallery.titleText = label("GalleryTitle", gallery.panel);
