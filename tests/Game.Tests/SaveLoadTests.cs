@@ -37,6 +37,22 @@ public class SaveLoadTests : Play
     }
 
     [Fact]
+    public void ALoadDuringPlayKeepsTheSavedOrderOfTheCharacters()
+    {
+        newGame();
+        readUntil("Уже иду!");
+        saveTo("Slot1");
+        readUntil("Не спи, а то опоздаем!");
+        click("LoadButton");
+        click("Slot1");
+        wait(3f);
+        Assert.Equal("Уже иду!", text);
+        Assert.Matches("(?s)Characters/Я/.*Characters/Мама/", screen);
+        readUntil("Не спи, а то опоздаем!");
+        Assert.Matches("(?s)Characters/Я/.*Characters/Мама/.*Characters/Юля/", screen);
+    }
+
+    [Fact]
     public void TheMainMenuOfANewStartLoadsASaveInItsLanguage()
     {
         Settings.instance().currentLanguage = Settings.lang.en;
