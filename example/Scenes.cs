@@ -3,6 +3,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -220,6 +221,9 @@ public static class Scenes
         {
             TextMeshProUGUI text = button(name, root, onClick);
             text.gameObject.GetComponent<Button>().onClick.AddListener(() => SoundManager.instance.playMouseClick());
+            EventTrigger.Entry pointerEnter = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+            pointerEnter.callback.AddListener(data => SoundManager.instance.playMouseOver());
+            text.gameObject.AddComponent<EventTrigger>().triggers.Add(pointerEnter);
             MenuButton hoverFont = text.gameObject.AddComponent<MenuButton>();
             hoverFont.textBox = text;
             hoverFont.defaultFont = regular;

@@ -178,17 +178,20 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>isPlaying holds from Play (or PlayOneShot) until the clip's length has passed, or Stop.</summary>
+    /// <summary>isPlaying holds from Play (or PlayOneShot) until the clip's length has passed, or Stop;
+    /// lastPlayed is the clip (or the one-shot) played last; volume is kept between 0 and 1.</summary>
     public class AudioSource : Component
     {
         public AudioClip clip;
-        public float volume = 1f;
+        float level = 1f;
         float playingUntil = -1f;
+        internal AudioClip lastPlayed;
 
+        public float volume { get { return level; } set { level = Mathf.Clamp01(value); } }
         public bool isPlaying { get { return Time.time < playingUntil; } }
-        public void Play() { playingUntil = clip == null ? -1f : Time.time + clip.length; }
+        public void Play() { playingUntil = clip == null ? -1f : Time.time + clip.length; lastPlayed = clip; }
         public void Stop() { playingUntil = -1f; }
-        public void PlayOneShot(AudioClip oneShot) { if (oneShot != null) playingUntil = Math.Max(playingUntil, Time.time + oneShot.length); }
+        public void PlayOneShot(AudioClip oneShot) { if (oneShot != null) { playingUntil = Math.Max(playingUntil, Time.time + oneShot.length); lastPlayed = oneShot; } }
     }
 
     public class Animator : Component

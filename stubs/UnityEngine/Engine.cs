@@ -274,7 +274,8 @@ namespace UnityEngine
         }
 
         /// <summary>The screen as text: active objects not under a CanvasGroup at alpha 0, with their
-        /// text (and its font), the name of their image's sprite, a slider's value, or the music that plays.</summary>
+        /// text (and its font), the name of their image's sprite, a slider's value, or what an audio source
+        /// plays and at what volume.</summary>
         public static string ScreenText()
         {
             StringBuilder text = new StringBuilder();
@@ -293,7 +294,7 @@ namespace UnityEngine
             AudioSource source = go.GetComponent<AudioSource>();
             if (label != null && label.color.a > 0f && !string.IsNullOrEmpty(label.text)) text.AppendLine(path + go.name + ": " + label.text + (label.font == null ? "" : " (" + label.font.name + ")"));
             else if (image != null && image.color.a > 0f) text.AppendLine(path + go.name + " [" + (image.sprite == null ? "" : image.sprite.name) + "]");
-            else if (source != null && source.isPlaying && source.clip != null) text.AppendLine(path + go.name + " plays " + source.clip.name);
+            else if (source != null && source.isPlaying) text.AppendLine(path + go.name + " plays " + source.lastPlayed.name + " (" + source.volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + ")");
             else if (go.GetComponent<Slider>() != null) text.AppendLine(path + go.name + " = " + go.GetComponent<Slider>().value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
             string below = go.transform.parent == null ? "" : path + go.name + "/";
             foreach (Transform child in go.transform.children) list(child.gameObject, below, text);

@@ -27,7 +27,9 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public class PointerEventData
+    public class BaseEventData { }
+
+    public class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
     }
@@ -35,6 +37,30 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+
+    public enum EventTriggerType { PointerEnter }
+
+    /// <summary>Invokes the callbacks of its entries for the pointer events they name.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        public void OnPointerEnter(PointerEventData eventData)
+        {
+            foreach (Entry entry in triggers)
+            {
+                if (entry.eventID == EventTriggerType.PointerEnter) entry.callback.Invoke(eventData);
+            }
+        }
+    }
 }
 
 namespace UnityEngine.UI

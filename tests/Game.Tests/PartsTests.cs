@@ -13,12 +13,14 @@ public class PartsTests : Play
     }
 
     [Fact]
-    public void MenuButtonsSwitchToTheHoverFontAndBack()
+    public void MenuButtonsSwitchToTheHoverFontAndBackAndPlayTheHoverSound()
     {
         boot();
         TMPro.TextMeshProUGUI label = find("Gallery").GetComponent<TMPro.TextMeshProUGUI>();
+        Assert.DoesNotContain("SFX plays", screen);
         Engine.Enter(find("Gallery"));
         Assert.Equal("Hover", label.font.name);
+        Assert.Contains("SFX plays MouseOver (1)", screen);
         Engine.Exit(find("Gallery"));
         Assert.Equal("Regular", label.font.name);
         Engine.Enter(find("Gallery"));
