@@ -323,6 +323,11 @@ public class DialogueManager : MonoBehaviour
 	/// </summary>
 	private void addNumbers()
 	{
+		// An earlier parse's dummies no longer count.
+		while (this.dummyHolder.transform.childCount > 0)
+		{
+			this.dummyHolder.transform.GetChild(0).SetParent(this.dummyTrash.transform);
+		}
 		int index = -1;
 		foreach (string text in this.parsedText.ToList<string>())
 		{

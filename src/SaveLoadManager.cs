@@ -100,14 +100,9 @@ public class SaveLoadManager : MonoBehaviour
             return;
         }
         DialogueManager dm = DialogueManager.instance;
-        // A scene parses its script once: a second parse would number speakers after the first one's dummies.
-        bool parsed = dm.isGameStarted && save.language == Settings.instance().currentLanguage.ToString();
         Settings.instance().currentLanguage = save.language == Settings.lang.en.ToString() ? Settings.lang.en : Settings.lang.ru;
         Commands.initializeRus();
-        if (!parsed)
-        {
-            dm.parseFile(Settings.instance().currentLanguage == Settings.lang.en ? "Text/Text2" : "Text/Text1");
-        }
+        dm.parseFile(Settings.instance().currentLanguage == Settings.lang.en ? "Text/Text2" : "Text/Text1");
         foreach (Character character in dm.charactersOnScene.Keys.ToList())
         {
             character.hideCharacter();
