@@ -84,12 +84,6 @@ public class CharacterAnimation : MonoBehaviour
     {
         Sprite sprite = (Sprite)Resources.Load(fileName, typeof(Sprite));
 
-        // Asking for the already-shown sprite does nothing, so no flicker from re-fading.
-        if(sprite == imageB.sprite)
-        {
-            return;
-        }
-
         if(sprite == null)
         {
             Debug.Log("No sprite: " + fileName + " using default");
@@ -100,6 +94,12 @@ public class CharacterAnimation : MonoBehaviour
         if(sprite == null)
         {
             Debug.Log("NET Character: " + fileName);
+            return;
+        }
+
+        // Asking for the already-shown sprite does nothing, so no flicker from re-fading.
+        if(sprite == imageB.sprite)
+        {
             return;
         }
 
@@ -203,6 +203,10 @@ public class CharacterAnimation : MonoBehaviour
         {
             StopCoroutine(tempHideCor);
         }
+        if (tempReturnCor != null)
+        {
+            StopCoroutine(tempReturnCor);
+        }
         tempHideCor = StartCoroutine(tempHideCoroutine());
     }
 
@@ -211,6 +215,10 @@ public class CharacterAnimation : MonoBehaviour
         if (tempReturnCor != null)
         {
             StopCoroutine(tempReturnCor);
+        }
+        if (tempHideCor != null)
+        {
+            StopCoroutine(tempHideCor);
         }
         tempReturnCor = StartCoroutine(tempReturnCoroutine());
     }

@@ -941,8 +941,9 @@ public class DialogueManager : MonoBehaviour
 	/// <summary>
 	/// Runs before a backward step. For each character on scene it looks back up to 30 lines for
 	/// that character's last speaker line and restores the sprite if it differs. Then, for the
-	/// speaker of the line being left, it searches back within a budget of 10 for that speaker's
-	/// earlier line, or a hide, and re-applies it. If none is found, the character is hidden.
+	/// speaker of the line being left, it searches back within a budget of 10 text lines for that
+	/// speaker's earlier line, or a hide of that speaker, and re-applies it. If none is found, the
+	/// character is hidden.
 	/// </summary>
 	private void processBackShow(string line)
 	{
@@ -1010,10 +1011,8 @@ public class DialogueManager : MonoBehaviour
 				this.characters[charName].hideCharacter();
 				break;
 			}
-			// StartsWith(string.Empty) is always true, so this condition is never met and the
-			// budget never goes down; the loop ends only through the returns or when the index
-			// drops below zero.
-			if (!this.parsedText[lineIndex].StartsWith(string.Empty) && !this.parsedText[lineIndex].StartsWith("!"))
+			// Only text lines use up the budget.
+			if (!this.parsedText[lineIndex].Equals(string.Empty) && !this.parsedText[lineIndex].StartsWith("!"))
 			{
 				budget--;
 			}
@@ -1040,7 +1039,7 @@ public class DialogueManager : MonoBehaviour
 				});
 				string hiddenName = this.getInUpperCaseFirstSymbol(nameParts[1]);
 				Debug.Log(hiddenName);
-				if (this.characters.ContainsKey(hiddenName))
+				if (hiddenName.Equals(charName, StringComparison.InvariantCultureIgnoreCase) && this.characters.ContainsKey(hiddenName))
 				{
 					this.characters[hiddenName].hideCharacter();
 					return;
@@ -1052,7 +1051,7 @@ public class DialogueManager : MonoBehaviour
 
 	/// <summary>
 	/// Undoing a hide or sprite command: walks back to the character's last speaker line or
-	/// matching sprite command and re-applies it. Stops early if an earlier hide of a known
+	/// matching sprite command and re-applies it. Stops early if an earlier hide of that
 	/// character is found, and logs if the start of the script is reached.
 	/// </summary>
 	private void processBackHide(string line)
@@ -1116,7 +1115,7 @@ public class DialogueManager : MonoBehaviour
 						});
 						string hiddenName = this.getInUpperCaseFirstSymbol(hideNameParts[1]);
 						Debug.Log(hiddenName);
-						if (this.characters.ContainsKey(hiddenName))
+						if (hiddenName.Equals(charName, StringComparison.InvariantCultureIgnoreCase) && this.characters.ContainsKey(hiddenName))
 						{
 							this.characters[hiddenName].hideCharacter();
 							return;

@@ -70,7 +70,6 @@ public class OptionsManager : MonoBehaviour
             loadButton.gameObject.SetActive(false);
         }
 
-        modalPanel = ModalPanel.instance;
         // The panel starts hidden. Awake still runs first, so the singleton and the platform
         // layout are set before anyone opens it.
         gameObject.SetActive(false);
@@ -80,6 +79,9 @@ public class OptionsManager : MonoBehaviour
     void Start ()
     {
         calculateScreen();
+        // Taken here, after every Awake, so the modal panel's singleton is already set.
+        if (modalPanel == null)
+            modalPanel = ModalPanel.instance;
     }
 
 

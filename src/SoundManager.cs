@@ -125,6 +125,8 @@ public class SoundManager : MonoBehaviour
         }
 
         fadeCor = StartCoroutine(fade(false));
+        // Cancels any pending automatic replay, so the stopped music stays stopped.
+        isWaitingDelay = false;
     }
 
     public void stopSFX()
@@ -199,6 +201,8 @@ public class SoundManager : MonoBehaviour
                 yield return null;
             }
             musicSource.Stop();
+            // With no clip left, Update has nothing to replay.
+            musicSource.clip = null;
             // Volume is restored after stopping so the next Play is not silent if started without
             // a fade.
             musicSource.volume = Settings.instance().vBGM;

@@ -72,6 +72,8 @@ public class OptionsTests : Play
         newGame();
         SoundManager sound = SoundManager.instance;
         OptionsManager options = OptionsManager.instance;
+        // As when the options woke before the modal panel.
+        options.modalPanel = null;
         click("PrefsButton");
         click("MainMenuButton");
         Assert.Contains("ModalWindow/Question: Вернуться в главное меню?", screen);

@@ -78,6 +78,9 @@ public class PartsTests : Play
         Assert.Equal(10, me.GetComponent<Canvas>().sortingOrder);
         Assert.Equal(new Vector2(1500, 0), julia.anchoredPosition);
         Assert.Equal(1.15f, julia.localScale.x);
+        dialogue.createCharacterOnScene("Дед", "злость");
+        wait(1.1f);
+        Assert.Contains("Characters/Дед/Holder/ImageB [нейтрал]", screen);
         Assert.Throws<InvalidOperationException>(() => CharacterManager.instance.numberOfCharactersOnScene = 2);
     }
 
@@ -103,6 +106,8 @@ public class PartsTests : Play
         Assert.True(music.isPlaying);
         SoundManager.instance.stopBGM();
         wait(2.1f);
+        Assert.False(music.isPlaying);
+        wait(9f);
         Assert.False(music.isPlaying);
         click("Gallery");
         Assert.True(SoundManager.instance.sfxSource.isPlaying);

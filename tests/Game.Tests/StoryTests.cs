@@ -136,6 +136,7 @@ public class StoryTests : Play
         wait(3.5f);
         Assert.Equal("Юля убежала вперёд.", text);
         Assert.Contains("Background/Room(Clone) [Room]", screen);
+        Assert.False(dialogue.characters["Дед"].onScene);
         Assert.Equal("Music/Morning", dialogue.currentBGM);
         Input.Scroll(1f);
         Engine.Frame();
