@@ -18,17 +18,17 @@ public class ButtonShapedScript : MonoBehaviour, ICanvasRaycastFilter
 
     public bool IsRaycastLocationValid(Vector2 screenPos, Camera eventCamera)
     {
-        Vector3 localPos = Vector3.zero;
+        Vector3 worldPos;
         // The point is converted to world space in the rect's plane, which is what
         // Collider2D.OverlapPoint expects.
-        bool valid = RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, screenPos, eventCamera, out localPos);
+        bool valid = RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, screenPos, eventCamera, out worldPos);
         if (valid)
         {
             // Any one collider containing the point makes the hit valid; with no colliders the
             // result is false.
             foreach (Collider2D col in colliders)
             {
-                valid = col.OverlapPoint(localPos);
+                valid = col.OverlapPoint(worldPos);
                 if (valid)
                 {
                     break;

@@ -55,7 +55,7 @@ public class CharacterAnimation : MonoBehaviour
         // Height is normalised to a 1080 reference, so the rect is always 1920 by 1080 in canvas
         // units.
         float scale = 1080.0f / Screen.height;
-        GetComponent<RectTransform>().sizeDelta = new Vector2(1920f, Screen.height * 1 * scale);
+        GetComponent<RectTransform>().sizeDelta = new Vector2(1920f, Screen.height * scale);
     }
 
     public void hideCharacter()
@@ -249,9 +249,6 @@ public class CharacterAnimation : MonoBehaviour
 
     IEnumerator tempReturnCoroutine(float time = 1f)
     {
-        float multy = 1920f / Screen.width;
-        float tempPost = (GetComponent<RectTransform>().anchoredPosition.x / multy);
-
         float x = 0;
         if(character.name.Equals("Я"))
         {

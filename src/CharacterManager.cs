@@ -47,14 +47,14 @@ public class CharacterManager : MonoBehaviour
         // Children sit at equal gaps, e.g. 2 characters on 1920 px land at 640 and 1280.
         int divider = transform.childCount + 1;
 
-        float step = (float)Screen.width / (float)divider;
+        float step = (float)Screen.width / divider;
 
         // Converts screen pixels to the 1920-wide reference layout.
         float mult = 1920 / (float)Screen.width;
 
         for (int i = 0; i < transform.childCount; i++)
         {
-            transform.GetChild(i).GetComponent<CharacterAnimation>().moveChar(new Vector2(step * (float)(i + 1) * mult, 0));
+            transform.GetChild(i).GetComponent<CharacterAnimation>().moveChar(new Vector2(step * (i + 1) * mult, 0));
         }
     }
 }

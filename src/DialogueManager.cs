@@ -197,19 +197,19 @@ public class DialogueManager : MonoBehaviour
 		// 1.777777 is 16:9. On a wider screen, height drives the layout and multyW becomes less
 		// than 1; for example, 1920x1200 gives multyW = 1200*1.777777/1920 ≈ 1.11. On a narrower
 		// one, width drives it. Characters on scene are resized to match.
-		if ((float)Screen.height * 1.777777f < (float)Screen.width)
+		if (Screen.height * 1.777777f < Screen.width)
 		{
 			this.dialogueCanvas.GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.HeightControlsWidth;
 			this.dialogueCanvas.GetComponent<CanvasScaler>().matchWidthOrHeight = 1f;
 			this.multyH = 1f;
-			this.multyW = (float)Screen.height * 1.777777f / (float)Screen.width;
+			this.multyW = Screen.height * 1.777777f / Screen.width;
 		}
 		else
 		{
 			this.dialogueCanvas.GetComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.WidthControlsHeight;
 			this.dialogueCanvas.GetComponent<CanvasScaler>().matchWidthOrHeight = 0f;
 			this.multyW = 1f;
-			this.multyH = (float)Screen.width / ((float)Screen.height * 1.777777f);
+			this.multyH = Screen.width / (Screen.height * 1.777777f);
 		}
 		foreach (Character character in this.characters.Values)
 		{
@@ -394,8 +394,7 @@ public class DialogueManager : MonoBehaviour
 					}
 					foreach (Character character in this.characters.Values)
 					{
-						string name = character.name;
-						if (text.StartsWith(name))
+						if (text.StartsWith(character.name))
 						{
 							key = character.name;
 						}
@@ -438,8 +437,7 @@ public class DialogueManager : MonoBehaviour
 				{
 					foreach (Character speaker in this.characters.Values)
 					{
-						string speakerName = speaker.name;
-						if (text.StartsWith(speakerName) && text.Contains(":"))
+						if (text.StartsWith(speaker.name) && text.Contains(":"))
 						{
 							string[] parts = text.Split(':');
 							// A speaker line marked with hideInside frees the dummy and gets no
@@ -663,19 +661,16 @@ public class DialogueManager : MonoBehaviour
 	/// </summary>
 	public string getInUpperCaseFirstSymbol(string text)
 	{
-		string result;
 		try
 		{
-			string capitalized = char.ToUpper(text[0]) + text.Substring(1);
-			result = capitalized.Trim();
+			return (char.ToUpper(text[0]) + text.Substring(1)).Trim();
 		}
 		catch (Exception ex)
 		{
 			Debug.Log(ex.Message);
 			Debug.Log(text);
-			result = text;
+			return text;
 		}
-		return result;
 	}
 
 	public void processClick(bool next = true)
