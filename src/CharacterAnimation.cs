@@ -226,11 +226,11 @@ public class CharacterAnimation : MonoBehaviour
     IEnumerator tempHideCoroutine(float time = 1f)
     {
         float multy = 1920f / Screen.width;
-        float tempPost = (GetComponent<RectTransform>().anchoredPosition.x / multy);
+        float screenX = (GetComponent<RectTransform>().anchoredPosition.x / multy);
 
         // Picks the nearer side: characters right of screen centre exit right, others exit left by
         // half a screen width.
-        float x = tempPost >= Screen.width / 2f ? (Screen.width * multy) + Screen.width / 2f : 0f - Screen.width / 2f;
+        float x = screenX >= Screen.width / 2f ? (Screen.width * multy) + Screen.width / 2f : 0f - Screen.width / 2f;
 
         Vector2 exitPosition = new Vector2(x, GetComponent<RectTransform>().anchoredPosition.y);
 
@@ -260,7 +260,7 @@ public class CharacterAnimation : MonoBehaviour
             x = 1500;
         }
 
-        Vector2 exitPosition = new Vector2(x, GetComponent<RectTransform>().anchoredPosition.y);
+        Vector2 returnPosition = new Vector2(x, GetComponent<RectTransform>().anchoredPosition.y);
 
         float startTime = Time.time;
         float t = 0;
@@ -269,7 +269,7 @@ public class CharacterAnimation : MonoBehaviour
             t = (Time.time - startTime) / time;
             // Lerping from the current position by growing t reaches the target exactly once t
             // hits 1.
-            GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(GetComponent<RectTransform>().anchoredPosition, exitPosition, t);
+            GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(GetComponent<RectTransform>().anchoredPosition, returnPosition, t);
             yield return null;
         }
     }
@@ -343,9 +343,9 @@ public class CharacterAnimation : MonoBehaviour
     IEnumerator fadeOut()
     {
         float multy = 1920f / Screen.width;
-        float tempPost = (GetComponent<RectTransform>().anchoredPosition.x / multy);
+        float screenX = (GetComponent<RectTransform>().anchoredPosition.x / multy);
 
-        float x = tempPost >= Screen.width / 2f ? (Screen.width * multy) + Screen.width / 2f : 0f - Screen.width / 2f;
+        float x = screenX >= Screen.width / 2f ? (Screen.width * multy) + Screen.width / 2f : 0f - Screen.width / 2f;
 
         Vector2 exitPosition = new Vector2(x, GetComponent<RectTransform>().anchoredPosition.y);
 

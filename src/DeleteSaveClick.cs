@@ -9,9 +9,9 @@ public class DeleteSaveClick : MonoBehaviour, IPointerClickHandler
         // Guard on this object's name; the save to delete is named by the parent object instead.
         if (this.name==null||this.name==string.Empty) return;
 
-        ModalPanelDetails temp = new ModalPanelDetails();
+        ModalPanelDetails details = new ModalPanelDetails();
 
-        temp.question = (Settings.instance().currentLanguage == Settings.lang.en) ? "Delete save file?" : "Удалить файл?";
+        details.question = (Settings.instance().currentLanguage == Settings.lang.en) ? "Delete save file?" : "Удалить файл?";
 
         EventButtonDetails yes = new EventButtonDetails();
 
@@ -19,8 +19,8 @@ public class DeleteSaveClick : MonoBehaviour, IPointerClickHandler
         {
             SaveLoadManager.instance.deleteFile(this.transform.parent.name);
         };
-        temp.buttonYesDetails = yes;
+        details.buttonYesDetails = yes;
         // No No action is set, so No only closes the panel.
-        ModalPanel.instance.NewChoice(temp);
+        ModalPanel.instance.NewChoice(details);
     }
 }

@@ -72,12 +72,12 @@ public class DialogueManager : MonoBehaviour
 	public void StartNewGame()
 	{
 		Commands.initializeRus();
-		string str = "Text1";
+		string scriptName = "Text1";
 		if (Settings.instance().currentLanguage == Settings.lang.en)
 		{
-			str = "Text2";
+			scriptName = "Text2";
 		}
-		this.parseFile("Text/" + str);
+		this.parseFile("Text/" + scriptName);
 		this.calculateScreen();
 		this.isActionAllowed = true;
 		this.isGameStarted = true;
@@ -407,10 +407,10 @@ public class DialogueManager : MonoBehaviour
 					}
 					else
 					{
-						GameObject gameObject = new GameObject();
-						gameObject.transform.SetParent(this.dummyHolder.transform);
-						gameObject.transform.SetSiblingIndex(position);
-						this.dummyCol.Add(this.characters[key], gameObject);
+						GameObject dummy = new GameObject();
+						dummy.transform.SetParent(this.dummyHolder.transform);
+						dummy.transform.SetSiblingIndex(position);
+						this.dummyCol.Add(this.characters[key], dummy);
 					}
 				}
 				else if (text.StartsWith(Commands.sprite))
@@ -733,9 +733,9 @@ public class DialogueManager : MonoBehaviour
 		{
 			text = this.parsedText[this.nextLine].Trim();
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			Debug.Log(ex2.Message);
+			Debug.Log(ex.Message);
 			CreditsCanvas.instance.showFinal();
 			this.isCreditsRolling = true;
 			return;
@@ -1865,11 +1865,11 @@ public class DialogueManager : MonoBehaviour
 			canvas.alpha = Mathf.SmoothStep(0f, 1f, t);
 			yield return null;
 		}
-		foreach (GameObject gameObject in this.hiddenCharacters)
+		foreach (GameObject characterObject in this.hiddenCharacters)
 		{
 			try
 			{
-				gameObject.GetComponent<CharacterAnimation>().tempReturn();
+				characterObject.GetComponent<CharacterAnimation>().tempReturn();
 			}
 			catch (Exception)
 			{

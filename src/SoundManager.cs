@@ -146,7 +146,7 @@ public class SoundManager : MonoBehaviour
 
     private IEnumerator fade(bool play, string name = "")
     {
-        float startTime = 0f;
+        float elapsed = 0f;
 
         if (play)
         {
@@ -154,12 +154,12 @@ public class SoundManager : MonoBehaviour
             {
                 // Fades from the current volume to roughly zero over fadeTime, e.g. 0.8 over 2 s
                 // removes 0.4 per second.
-                float step1 = musicSource.volume / fadeTime;
+                float fadeOutStep = musicSource.volume / fadeTime;
                 //fade out
-                while (startTime < fadeTime)
+                while (elapsed < fadeTime)
                 {
-                    musicSource.volume -= step1 * Time.deltaTime;
-                    startTime += Time.deltaTime;
+                    musicSource.volume -= fadeOutStep * Time.deltaTime;
+                    elapsed += Time.deltaTime;
                     yield return null;
                 }
                 musicSource.Stop();
@@ -167,7 +167,7 @@ public class SoundManager : MonoBehaviour
 
             musicSource.volume = 0f;
             //fade in            
-            startTime = 0f;
+            elapsed = 0f;
 
             AudioClip bgm = (AudioClip)Resources.Load(name, typeof(AudioClip));
             if (bgm == null)
@@ -182,10 +182,10 @@ public class SoundManager : MonoBehaviour
             // Rate chosen so volume reaches the settings value after fadeTime; the line after the
             // loop snaps it exactly, since frame steps overshoot or fall short.
             float step = Settings.instance().vBGM / fadeTime;
-            while (startTime < fadeTime)
+            while (elapsed < fadeTime)
             {
                 musicSource.volume += step * Time.deltaTime;
-                startTime += Time.deltaTime;
+                elapsed += Time.deltaTime;
                 yield return null;
             }
             musicSource.volume = Settings.instance().vBGM;
@@ -194,10 +194,10 @@ public class SoundManager : MonoBehaviour
         {
             //fade out
             float step = musicSource.volume / fadeTime;
-            while (startTime < fadeTime)
+            while (elapsed < fadeTime)
             {
                 musicSource.volume -= step * Time.deltaTime;
-                startTime += Time.deltaTime;
+                elapsed += Time.deltaTime;
                 yield return null;
             }
             musicSource.Stop();
