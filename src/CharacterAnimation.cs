@@ -65,8 +65,8 @@ public class CharacterAnimation : MonoBehaviour
         transform.SetParent(CharacterManager.instance.tempPanel.transform, true);
         // Stops running cross-fades and zooms so they cannot fight with the exit fade.
         StopAllCoroutines();
-        imageA.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
-        imageB.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+        imageA.color = new Color(1f, 1f, 1f, 0f);
+        imageB.color = new Color(1f, 1f, 1f, 1f);
         StartCoroutine(fadeOut());
     }
 
@@ -108,12 +108,12 @@ public class CharacterAnimation : MonoBehaviour
         if (changeSpriteCor != null)
         {
             StopCoroutine(changeSpriteCor);            
-            imageA.GetComponent<Image>().sprite = imageB.GetComponent<Image>().sprite;
-            imageA.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+            imageA.sprite = imageB.sprite;
+            imageA.color = new Color(1f, 1f, 1f, 1f);
         }
 
-        imageB.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
-        imageB.GetComponent<Image>().sprite = sprite;
+        imageB.color = new Color(1f, 1f, 1f, 0f);
+        imageB.sprite = sprite;
         changeSpriteCor = StartCoroutine(changeSpriteCoroutine(time));
     }
 
@@ -163,13 +163,13 @@ public class CharacterAnimation : MonoBehaviour
         {
             if (zoomIn)
             {
-                holder.GetComponent<RectTransform>().localScale = new Vector3(1.5f, 1.5f, 1);
-                holder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -180);
+                holder.localScale = new Vector3(1.5f, 1.5f, 1);
+                holder.anchoredPosition = new Vector2(0, -180);
             }
             else
             {
-                holder.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1);
-                holder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
+                holder.localScale = new Vector3(1f, 1f, 1);
+                holder.anchoredPosition = new Vector2(0, 0);
             }
             return;
         }
@@ -182,13 +182,13 @@ public class CharacterAnimation : MonoBehaviour
             holder.GetComponent<CanvasGroup>().alpha = 1;
             if(currentZoom)
             {
-                holder.GetComponent<RectTransform>().localScale = new Vector3(1.5f, 1.5f, 1);
-                holder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -180);
+                holder.localScale = new Vector3(1.5f, 1.5f, 1);
+                holder.anchoredPosition = new Vector2(0, -180);
             }
             else
             {
-                holder.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1);
-                holder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
+                holder.localScale = new Vector3(1f, 1f, 1);
+                holder.anchoredPosition = new Vector2(0, 0);
             }
         }
 
@@ -290,13 +290,13 @@ public class CharacterAnimation : MonoBehaviour
 
         if (zoomIn)
         {
-            holder.GetComponent<RectTransform>().localScale = new Vector3(1.5f, 1.5f, 1);
-            holder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -180);
+            holder.localScale = new Vector3(1.5f, 1.5f, 1);
+            holder.anchoredPosition = new Vector2(0, -180);
         }
         else
         {
-            holder.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1);
-            holder.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
+            holder.localScale = new Vector3(1f, 1f, 1);
+            holder.anchoredPosition = new Vector2(0, 0);
         }
 
         startTime = Time.time;
@@ -317,27 +317,27 @@ public class CharacterAnimation : MonoBehaviour
 
         // New sprite fades in fully before the old one fades out, so the portrait never goes
         // transparent mid-change.
-        while (imageB.GetComponent<Image>().color.a < 1)
+        while (imageB.color.a < 1)
         {
             float t = (Time.time - startTime) / time;
-            imageB.GetComponent<Image>().color = new Color(1f, 1f, 1f, Mathf.SmoothStep(0f, 1f, t));
+            imageB.color = new Color(1f, 1f, 1f, Mathf.SmoothStep(0f, 1f, t));
             yield return null;
         }
         startTime = Time.time;
-        while (imageA.GetComponent<Image>().color.a > 0)
+        while (imageA.color.a > 0)
         {
             float t = (Time.time - startTime) / time;
             // An empty imageA keeps alpha unchanged, so it must already be at zero or this loop
             // never ends.
-            if (imageA.GetComponent<Image>().sprite != null)
+            if (imageA.sprite != null)
             {
-                imageA.GetComponent<Image>().color = new Color(1f, 1f, 1f, Mathf.SmoothStep(1f, 0f, t));
+                imageA.color = new Color(1f, 1f, 1f, Mathf.SmoothStep(1f, 0f, t));
             }
             yield return null;
         }
 
-        imageB.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
-        imageA.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
+        imageB.color = new Color(1f, 1f, 1f, 1f);
+        imageA.color = new Color(1f, 1f, 1f, 0f);
     }
 
     IEnumerator fadeOut()
@@ -350,10 +350,10 @@ public class CharacterAnimation : MonoBehaviour
         Vector2 exitPosition = new Vector2(x, GetComponent<RectTransform>().anchoredPosition.y);
 
         float startTime = Time.time;
-        while (imageB.GetComponent<Image>().color.a > 0)
+        while (imageB.color.a > 0)
         {
             float t = (Time.time - startTime) / 1f;
-            imageB.GetComponent<Image>().color = new Color(1f, 1f, 1f, Mathf.SmoothStep(1f, 0f, t));
+            imageB.color = new Color(1f, 1f, 1f, Mathf.SmoothStep(1f, 0f, t));
             if (GetComponent<Image>().sprite != null)
             {
                 GetComponent<Image>().color = new Color(1f, 1f, 1f, Mathf.SmoothStep(1f, 0f, t));
@@ -370,7 +370,7 @@ public class CharacterAnimation : MonoBehaviour
         float startTime = Time.time;
         // Waits on imageB's alpha while fading the base image, so it relies on imageB reaching
         // full alpha elsewhere.
-        while (imageB.GetComponent<Image>().color.a < 1)
+        while (imageB.color.a < 1)
         {
             float t = (Time.time - startTime) / time;
             GetComponent<Image>().color = new Color(1f, 1f, 1f, Mathf.SmoothStep(0f, 1f, t));
